@@ -369,7 +369,7 @@ namespace meraSerwer
             PrintResult pr = new PrintResult();
             ElzabSoftOmega.ElzabSoftOmega mera = new ElzabSoftOmega.ElzabSoftOmega();
             // The port is closed only after a successful open.
-            pr.err = mera._CommunicationInit(conn.comNo, conn.comNo, conn.timeout);
+            pr.err = mera._CommunicationInit(conn.comNo, conn.speed, conn.timeout);
             if (pr.err != 0) return pr;
             pr.err = mera._OpenDrawer(o.drawerNumber);
             mera._CommunicationEnd();
