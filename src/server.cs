@@ -69,7 +69,6 @@ namespace meraSerwer
                 Console.WriteLine(result + " " + main.info);
                 byte[] answer = Encoding.UTF8.GetBytes(result);
                 ctx.Response.ContentType = "application/json";
-                ctx.Response.ContentEncoding = Encoding.UTF8;
                 ctx.Response.ContentLength64 = answer.Length;
                 ctx.Response.OutputStream.Write(answer, 0, answer.Length);
                 ctx.Response.Close();
