@@ -297,18 +297,19 @@ namespace meraSerwer
             // Returns without ending communication, since opening the port failed.
             if (pr.err != 0) return pr;
 
-            // Each call overwrites err, so only the result of NonFiscalPrintoutEnd reaches the
-            // caller; earlier line errors are lost.
+            // The first error stops the remaining lines and reaches the caller; the printout is
+            // still closed.
             pr.err = mera._NonFiscalPrintoutBegin(51);
-            pr.err = mera._pNonFiscalPrintoutLine(10, "KP/" + noKP, 1);
+            if (pr.err == 0) pr.err = mera._pNonFiscalPrintoutLine(10, "KP/" + noKP, 1);
             // The label and user text are converted to Windows-1250 so Polish characters print
             // correctly on the device.
-            pr.err = mera._pNonFiscalPrintoutLine(20, server.UnicodeToWin1250("WPŁATA - ") + server.UnicodeToWin1250(textKP), 1);
-            pr.err = mera._pNonFiscalPrintoutLine(40, valueKP, 1);
-            pr.err = mera._pNonFiscalPrintoutLine(60, nameOfCashierKP, 1);
+            if (pr.err == 0) pr.err = mera._pNonFiscalPrintoutLine(20, server.UnicodeToWin1250("WPŁATA - ") + server.UnicodeToWin1250(textKP), 1);
+            if (pr.err == 0) pr.err = mera._pNonFiscalPrintoutLine(40, valueKP, 1);
+            if (pr.err == 0) pr.err = mera._pNonFiscalPrintoutLine(60, nameOfCashierKP, 1);
             // A blank final line pads the slip before it is closed.
-            pr.err = mera._pNonFiscalPrintoutLine(70, " ", 1);
-            pr.err = mera._NonFiscalPrintoutEnd();
+            if (pr.err == 0) pr.err = mera._pNonFiscalPrintoutLine(70, " ", 1);
+            int end = mera._NonFiscalPrintoutEnd();
+            if (pr.err == 0) pr.err = end;
             mera._CommunicationEnd();
             return pr;
         }
@@ -331,12 +332,13 @@ namespace meraSerwer
             if (pr.err != 0) return pr;
 
             pr.err = mera._NonFiscalPrintoutBegin(51);
-            pr.err = mera._pNonFiscalPrintoutLine(10, "KW/" + noKW, 1);
-            pr.err = mera._pNonFiscalPrintoutLine(20, server.UnicodeToWin1250("WYPŁATA - ") + server.UnicodeToWin1250(textKW), 1);
-            pr.err = mera._pNonFiscalPrintoutLine(40, valueKW, 1);
-            pr.err = mera._pNonFiscalPrintoutLine(60, nameOfCashierKW, 1);
-            pr.err = mera._pNonFiscalPrintoutLine(70, " ", 1);
-            pr.err = mera._NonFiscalPrintoutEnd();
+            if (pr.err == 0) pr.err = mera._pNonFiscalPrintoutLine(10, "KW/" + noKW, 1);
+            if (pr.err == 0) pr.err = mera._pNonFiscalPrintoutLine(20, server.UnicodeToWin1250("WYPŁATA - ") + server.UnicodeToWin1250(textKW), 1);
+            if (pr.err == 0) pr.err = mera._pNonFiscalPrintoutLine(40, valueKW, 1);
+            if (pr.err == 0) pr.err = mera._pNonFiscalPrintoutLine(60, nameOfCashierKW, 1);
+            if (pr.err == 0) pr.err = mera._pNonFiscalPrintoutLine(70, " ", 1);
+            int end = mera._NonFiscalPrintoutEnd();
+            if (pr.err == 0) pr.err = end;
             mera._CommunicationEnd();
             return pr;
         }
