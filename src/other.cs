@@ -385,7 +385,6 @@ namespace meraSerwer
         private String GetParam(string post, string param, bool strParam, PrintResult pr)
         {
             string val = server.GetParam(post, param);
-            int n = 0;
             if (strParam)
             {
                 if (String.IsNullOrEmpty(val))
@@ -401,7 +400,7 @@ namespace meraSerwer
                 {
                     // The parsed value is discarded; this only checks the format, and callers
                     // convert again.
-                    n = Convert.ToInt32(val);
+                    Convert.ToInt32(val);
                 }
                 catch
                 {
